@@ -817,7 +817,7 @@ namespace PelteLin
         /// 抬闸点灯点亮绿灯的函数
         /// </summary>
         public void OpenBarrier() {
-            byte cmd = (byte)eFuncCmd.FC_LIGHT_GREEN;
+            byte cmd = (byte)eFuncCmd.BARRIER;
             byte[] data = new Byte[1];
             SendLedFunc(cmd, data);
         }
@@ -825,7 +825,7 @@ namespace PelteLin
         /// 落闸点灯点亮红灯的函数
         /// </summary>
         public void CloseBarrier() {
-            byte cmd = (byte)eFuncCmd.FC_LIGHT_GREEN;
+            byte cmd = (byte)eFuncCmd.BARRIER;
             byte[] data = new Byte[1];
             data[0] = 1;
             SendLedFunc(cmd, data);
@@ -835,7 +835,7 @@ namespace PelteLin
         /// 预付费有了车场地，让其抬闸（一行点绿的一个变通方法）
         /// </summary>
         public void OpenCarQ() {
-            byte cmd = (byte)eFuncCmd.CARSENSOR_BARR;
+            byte cmd = (byte)eFuncCmd.QUEUE;
             byte[] data = new Byte[1];
             data[0] = (byte)1;
             SendLedFunc(cmd, data);
@@ -845,7 +845,7 @@ namespace PelteLin
         /// 预付费有了车场地，让其慢抬闸（一行点绿的一个变通方法）
         /// </summary>
         public void CloseCarQ() {
-            byte cmd = (byte)eFuncCmd.CARSENSOR_BARR;
+            byte cmd = (byte)eFuncCmd.QUEUE;
             byte[] data = new Byte[1];
             SendLedFunc(cmd, data);
         }
@@ -882,7 +882,7 @@ namespace PelteLin
             {
                 sendingData[i] = (Byte)data[i];
             }
-            SendLedFunc((byte)eFuncCmd.ModifyLedIP, sendingData);
+            SendLedFunc((byte)eFuncCmd.SetIp, sendingData);
         }
         /// <summary>
         /// 程序广播了PC的数据，LED板收到之后根据此命令更新时间的函数
@@ -892,14 +892,14 @@ namespace PelteLin
             // gives "20170313080509".
             string datetime = System.DateTime.Now.ToString("yyyyMMddHHmmss");
             byte[] data = System.Text.ASCIIEncoding.ASCII.GetBytes(datetime);
-            SendLedFunc((byte)eFuncCmd.SetDatetimeCMD, data);
+            SendLedFunc((byte)eFuncCmd.UpdateTime, data);
         }
         /// <summary>
         /// 三色灯，点亮红色
         /// </summary>
         public void LightOnRedLamb()
         {
-            byte cmd = (byte)eFuncCmd.LightOnLamb;
+            byte cmd = (byte)eFuncCmd.RG;
             byte[] data = new Byte[1];
             data[0] = 1;
             SendLedFunc(cmd, data);
@@ -909,7 +909,7 @@ namespace PelteLin
         /// </summary>
         public void LightOnGreenLamb()
         {
-            byte cmd = (byte)eFuncCmd.LightOnLamb;
+            byte cmd = (byte)eFuncCmd.RG;
             byte[] data = new Byte[1];
             SendLedFunc(cmd, data);
         }
@@ -964,7 +964,7 @@ namespace PelteLin
                 inOut = 1;
             else if (sInOut == "自动")
                 inOut = 2;
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_INOUT;
             data[1] = (byte)inOut;
@@ -980,7 +980,7 @@ namespace PelteLin
             // Anything other than "1行" or "2行" sends 0.
             int transMode = sTransparent == "1行" ? 1 : sTransparent == "2行" ? 2 : 0;
 
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_TRANSPARENT;
             data[1] = (byte)transMode;
@@ -996,7 +996,7 @@ namespace PelteLin
         {
             int nMode = sReverse == "反向" ? 1 : 0;
 
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_REVERSE;
             data[1] = (byte)nMode;
@@ -1011,7 +1011,7 @@ namespace PelteLin
         {
             int nMode = sHertical == "竖显" ? 1 : 0;
 
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_HERTICAL;
             data[1] = (byte)nMode;
@@ -1024,7 +1024,7 @@ namespace PelteLin
         /// <param name="interval">显示时长，其值的单位为秒</param>
         public void SetCardInterval(byte interval)
         {
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_ID;
             data[1] = (byte)interval;
@@ -1040,7 +1040,7 @@ namespace PelteLin
             // Any text other than "9600" sends mode 0.
             int nMode = sBaut == "9600" ? 1 : 0;
 
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_BAUTE;
             data[1] = (byte)nMode;
@@ -1055,7 +1055,7 @@ namespace PelteLin
         {
             int nMode = sOpen == "打开" ? 1 : 0;
 
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_CARTYPE;
             data[1] = (byte)nMode;
@@ -1070,7 +1070,7 @@ namespace PelteLin
         {
             int nMode = sOpen == "打开" ? 1 : 0;
 
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_TEMPOPEN;
             data[1] = (byte)nMode;
@@ -1084,7 +1084,7 @@ namespace PelteLin
         {
             int nMode = sAmplier == "万能" ? 1 : 0;
 
-            byte cmd = (byte)eFuncCmd.LedCfg;
+            byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_EXCAM;
             data[1] = (byte)nMode;
@@ -1118,7 +1118,7 @@ namespace PelteLin
             string hex = Common.HanToHex(strLine);
             byte[] data = Common.HextoByte(hex);//data转为hex编码
 
-            SendLedFunc((byte)eFuncCmd.BarScanCMD, data);
+            SendLedFunc((byte)eFuncCmd.BarCode, data);
         }
         #endregion
         #region Voice

@@ -52,7 +52,21 @@ namespace PelteLin
         RG = 0x54,
         SetVol = 0x55,
         QUEUE = 0x12,
-        BARRIER = 0x01
+        BARRIER = 0x01,
+        LedColor = 0x34
+    };
+
+    public enum eLedCfg
+    {
+        LC_INOUT = 0,
+        LC_TRANSPARENT,
+        LC_REVERSE,
+        LC_HERTICAL,
+        LC_ID,
+        LC_BAUTE,
+        LC_CARTYPE,
+        LC_TEMPOPEN,
+        LC_EXCAM
     };
 
 

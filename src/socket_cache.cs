@@ -2,13 +2,6 @@ using System;
 
 namespace PelteLin
 {
-    public enum SearchStrategy
-    {
-        SEARCH_HEAD,
-        SEARCH_TYPE,
-        SEARCH_LEN,
-        SEARCH_END
-    }
     /// <summary>
     /// One parsed frame: its type, payload length and payload bytes.
     /// </summary>
