@@ -591,6 +591,10 @@ namespace PelteLin
         }
 
         private void socketDisconnectedHandler() {
+            // SocketClose clears the flag before closing, so the late callback of a socket closed
+            // on purpose does nothing here and the reconnect timer stays stopped.
+            if (!IsconnectSuccess)
+                return;
             // The flag is cleared before DisconnectHandler, so the reconnect tick it starts takes
             // the retry branch.
             IsconnectSuccess = false;
@@ -655,6 +659,8 @@ namespace PelteLin
             //调用另外两个方法关闭此Socket   
             try
             {
+                // Cleared before Shutdown, which may already complete the pending receive.
+                IsconnectSuccess = false;
                 try
                 {
                     // Shutdown fails on a socket that never connected. That error is ignored so
@@ -663,8 +669,6 @@ namespace PelteLin
                 }
                 catch
                 { }
-
-                IsconnectSuccess = false;
 
 				// Passing false stops the reconnect timer, so a connection closed on purpose is
 				// not reopened.
