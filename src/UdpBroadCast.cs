@@ -17,11 +17,15 @@ namespace PelteLin
         UdpClient udp_client_send;
         UdpClient udp_client_recv;
         Thread udp_thread_recv;
+        /// <summary>
+        /// The address that InitSend sends to: the broadcast address unless the caller sets another.
+        /// </summary>
+        public IPAddress SendAddress = IPAddress.Broadcast;
         public void InitSend(int port)
         {
             // Port 0 lets the OS choose the local source port.
             udp_client_send = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
-            udp_remote_ep_send = new IPEndPoint(IPAddress.Broadcast, port);
+            udp_remote_ep_send = new IPEndPoint(SendAddress, port);
         }
 
         public delegate void ThreadDelegate();
