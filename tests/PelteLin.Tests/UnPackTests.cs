@@ -60,10 +60,10 @@ namespace PelteLin.Tests
         public void StreamLongerThanTheRingIsParsedInChunks()
         {
             var stream = new List<byte>();
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < 250; i++)
                 stream.AddRange(Common.HextoByte("A5 A5 01 04 0A 0B 0C 0D BE EF"));
             unPack.socket_msg_pre_parse(unPack.sock_cache, stream.ToArray(), stream.Count);
-            Assert.Equal(100, frames.Count);
+            Assert.Equal(250, frames.Count);
             Assert.All(frames, f => Assert.Equal("01:0A 0B 0C 0D", f));
         }
     }
