@@ -1474,7 +1474,7 @@ namespace PelteLin
         /// <returns>成功为true</returns>
         public bool DisConnCamera_OffLine(Cam cam)
         {
-            bool Success = false;
+            bool Success = true;
             switch (cam.Type)
             {
                 case eCamType.QY:

@@ -59,7 +59,7 @@ namespace PelteLin.Tests
         [InlineData(eCamType.QY)]
         [InlineData(eCamType.ZS)]
         [InlineData(eCamType.HX)]
-        public void ACameraClearedUpTakesNoMoreData(eCamType type)
+        public void ACameraClearedUpOrDisconnectedTakesNoMoreData(eCamType type)
         {
             var cam = new Cam(type, "127.0.0.1", "gate");
             Assert.True(board.AddCam_OffLine(cam));
@@ -67,7 +67,12 @@ namespace PelteLin.Tests
             cam.Send485Data(frame);
             cam.ClearUp();
             cam.Send485Data(frame);
-            Assert.Equal(new[] { type + " " + Line1AB }, File.ReadAllLines(rs485));
+
+            Assert.True(board.AddCam_OffLine(cam));
+            cam.Send485Data(frame);
+            Assert.True(board.DisConnCamera_OffLine(cam));
+            cam.Send485Data(frame);
+            Assert.Equal(new[] { type + " " + Line1AB, type + " " + Line1AB }, File.ReadAllLines(rs485));
         }
     }
 }
