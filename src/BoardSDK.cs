@@ -47,7 +47,7 @@ namespace PelteLin
         Object locker = new Object();
 
         SerialPort ComDevice = new SerialPort();
-        Queue CommQueue = new Queue();
+        Queue CommQueue = Queue.Synchronized(new Queue());
         public eCommType CommType = eCommType.Tcp;
 
         UnPack unPack = null;
@@ -332,7 +332,7 @@ namespace PelteLin
             {
                 //初始化KeepAlive保活机制，Close前调用
                 Byte[] keepAlive = new Byte[] {
-                1, 0, 0, 0,     //0/1值, 是否启用Keep-Alive
+                0, 0, 0, 0,     //0/1值, 是否启用Keep-Alive
                 136, 19, 0, 0,  //当经过5000 millisecond时, 则开始侦测网络连接状态
                 232, 3, 0, 0   //若没有收到回应, 则每1000 millisecond继续侦测
             };
@@ -413,6 +413,10 @@ namespace PelteLin
                 //正常连接，采取阻塞方调用BeginConnect
                 IPAddress ip = IPAddress.Parse(Ip);
                 IPEndPoint ipEndPoint = new IPEndPoint(ip, Port);
+                // The socket of the first connect, or of a link that dropped, is closed here;
+                // Socket_reClose has already closed and cleared any other.
+                if (theSocket != null)
+                    theSocket.Close();
                 //创建Socket
                 theSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 theSocket.SendTimeout = 1000;
@@ -1412,12 +1416,13 @@ namespace PelteLin
             int nCameraId = CameraSDK.Net_AddCamera(ip);
             if (nCameraId != -1)
             {
-                // Connected only when Net_ConnCamera returns 0. Otherwise -1 is returned, and the
-                // camera added by Net_AddCamera stays registered.
+                // Connected only when Net_ConnCamera returns 0. Otherwise the camera added by
+                // Net_AddCamera is deleted again and -1 is returned.
                 if (CameraSDK.Net_ConnCamera(nCameraId, 30000, 10) == 0)
                 {
                     return nCameraId;
                 }
+                CameraSDK.Net_DelCamera(nCameraId);
             }
             return -1;
         }
@@ -1505,6 +1510,7 @@ namespace PelteLin
             if (cam == null)
                 return true;
             DisConnCamera_OffLine(cam);
+            cam = null;
             return true;
         }
 

@@ -162,7 +162,7 @@ namespace PelteLin
                     return;
                 }
 
-                byte dataLen = (byte)data.Length;
+                ushort dataLen = (ushort)data.Length;
                 if (dataLen <= 0)
                 {
                     return;

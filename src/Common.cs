@@ -26,8 +26,9 @@ namespace PelteLin
             hexString = hexString.Replace(" ", "");
             if ((hexString.Length % 2) != 0)
             {
-                // Pads odd-length input so the loop always reads whole two-character pairs.
-                hexString += " ";
+                // Odd-length input gets a 0 before its last digit, so the loop reads whole
+                // two-character pairs and that digit becomes a byte of its own.
+                hexString = hexString.Insert(hexString.Length - 1, "0");
             }
             byte[] returnBytes = new byte[hexString.Length / 2];
             for (int i = 0; i < returnBytes.Length; i++)
@@ -116,8 +117,8 @@ namespace PelteLin
             string str = "";
             for (int i = 0; i < bytes.Length; i++)
             {
-                // {0:X} has no zero padding, so byte 0x0A is written as "a" once lowercased.
-                str += string.Format("{0:X}", bytes[i]);
+                // Two digits a byte, so byte 0x0A is written as "0a" once lowercased.
+                str += string.Format("{0:X2}", bytes[i]);
                 if (fenge && (i != bytes.Length - 1))
                 {
                     str += string.Format("{0}", ",");
@@ -152,11 +153,11 @@ namespace PelteLin
             hex = hex.Replace("\n", "");
             hex = hex.Replace("\\", "");
             hex = hex.Replace(" ", "");
-            // Odd-length input is padded with "20", the code of a space in ASCII-compatible
-            // charsets.
+            // Odd-length input gets a 0 before its last digit, which then becomes a byte of its
+            // own.
             if (hex.Length % 2 != 0)
             {
-                hex += "20";//空格
+                hex = hex.Insert(hex.Length - 1, "0");
             }
             // 需要将 hex 转换成 byte 数组。 
             byte[] bytes = new byte[hex.Length / 2];

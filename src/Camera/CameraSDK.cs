@@ -124,7 +124,7 @@ namespace Camera
 	    *
 		**************************************************************************/
         [DllImport("NetSDK.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern Int32 Net_BlackWhiteListSetup(ref T_LprResult lprResult, ref T_BlackWhiteListCount BlackWhiteList);
+        public static extern Int32 Net_BlackWhiteListSetup(int CameraID, ref T_LprResult lprResult, ref T_BlackWhiteListCount BlackWhiteList);
 
         /**************************************************************************
 		* 名称:             Net_BlackWhiteListSend() 此API需要在Net_BlackWhiteListSetup设置黑名单后调用 

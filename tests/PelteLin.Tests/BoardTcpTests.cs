@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using PelteLin;
 using Xunit;
 
@@ -154,6 +155,28 @@ namespace PelteLin.Tests
             Assert.Equal("A5 A5 01 04 12 01 00 EC BE EF", Frames.Read(stream));
             Assert.Equal("A5 A5 01 04 54 01 01 A9 BE EF", Frames.Read(stream));
             Assert.Equal("A5 A5 01 04 54 01 00 AA BE EF", Frames.Read(stream));
+        }
+
+        [Fact]
+        public void CommandsSentFromTwoThreadsWhileTheSendTimerDrainsAreQueuedSafely()
+        {
+            // Each round has a board of its own, so that a queue left broken by one round does not
+            // hide a fault in the next; the send timer dequeues all along.
+            var start = new Barrier(2);
+            for (int round = 0; round < 10; round++)
+            {
+                var sdk = new BoardSDK();
+                sdk.Initialize("127.0.0.1", 1, "board", "");
+                Action send = () => { start.SignalAndWait(); for (int i = 0; i < 20000; i++) sdk.OpenBarrier(); };
+                try
+                {
+                    Task.WaitAll(Task.Run(send), Task.Run(send));
+                }
+                finally
+                {
+                    sdk.UnInitialize("127.0.0.1");
+                }
+            }
         }
 
         [Fact]

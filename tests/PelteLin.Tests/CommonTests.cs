@@ -35,6 +35,8 @@ namespace PelteLin.Tests
             Assert.Equal("41,42,43,20", Common.ToHex("ABC", "ASCII", true));
             Assert.Equal("D6 D0", Common.HanToHex("中"));
             Assert.Equal("中A", Common.UnHex("D6,D0 41", "GB2312"));
+            // A lone last digit is a byte of its own.
+            Assert.Equal("AB\u0003", Common.UnHex("41423", "ASCII"));
             Assert.Equal(new byte[] { 0x0A, 0x0B }, Common.HexStringToBytes("0x0A0B"));
             Assert.Empty(Common.HexStringToBytes(""));
 
