@@ -158,7 +158,7 @@ namespace PelteLin.Tests
         }
 
         [Fact]
-        public void CommandsSentFromTwoThreadsWhileTheSendTimerDrainsAreQueuedSafely()
+        public async Task CommandsSentFromTwoThreadsWhileTheSendTimerDrainsAreQueuedSafely()
         {
             // Each round has a board of its own, so that a queue left broken by one round does not
             // hide a fault in the next; the send timer dequeues all along.
@@ -170,7 +170,7 @@ namespace PelteLin.Tests
                 Action send = () => { start.SignalAndWait(); for (int i = 0; i < 20000; i++) sdk.OpenBarrier(); };
                 try
                 {
-                    Task.WaitAll(Task.Run(send), Task.Run(send));
+                    await Task.WhenAll(Task.Run(send), Task.Run(send));
                 }
                 finally
                 {
