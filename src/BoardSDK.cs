@@ -546,7 +546,7 @@ namespace PelteLin
         /// </summary>
         private void StartReceiveCallback()
         {
-            theSocket.BeginReceive(RxBuf, 0, RxBuf.Length, 0, new AsyncCallback(OnReceiveCallback), theSocket);
+            theSocket.BeginReceive(RxBuf, 0, RxBuf.Length, SocketFlags.None, new AsyncCallback(OnReceiveCallback), theSocket);
         }
 
         /// <summary>
@@ -576,7 +576,7 @@ namespace PelteLin
 
                 // Only one receive is outstanding at a time, and the next one is posted only after
                 // the previous data has been passed to the unpacker.
-                theSocket.BeginReceive(RxBuf, 0, RxBuf.Length, 0, new AsyncCallback(OnReceiveCallback), theSocket);              //再次调用接收函数
+                theSocket.BeginReceive(RxBuf, 0, RxBuf.Length, SocketFlags.None, new AsyncCallback(OnReceiveCallback), theSocket);              //再次调用接收函数
             }
             catch (Exception) {
                 if (socketDisconnected != null)
@@ -1153,7 +1153,7 @@ namespace PelteLin
             data[0] = 1;
             // vol is cut to its low byte, so 256 sends 0 and -1 sends 255.
             data[1] = (byte)vol;
-            SendLedFunc(85, data);
+            SendLedFunc((byte)eFuncCmd.SetVol, data);
         }
 
         /// <summary>
