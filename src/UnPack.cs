@@ -40,7 +40,7 @@ namespace PelteLin
             sock_cache.recv_msg.len = 0;
             sock_cache.recv_msg.type = 0;
             // Room for the largest accepted payload length of 128.
-            sock_cache.recv_msg.data = new byte[SOCKET_MSG_DATA_SIZE+6];
+            sock_cache.recv_msg.data = new byte[SOCKET_MSG_DATA_SIZE+SOCKET_MSG_FORMAT_SIZE];
         }
 
         private int socket_msg_cpy_in(socket_cache cache, Byte[]buf, int start_index, int len)
@@ -53,8 +53,7 @@ namespace PelteLin
           int free_space = SOCKET_MSG_CACHE_SIZE - cache.len;
             // Copies at most the free space. socket_msg_pre_parse loops with the remainder.
             int real_cpy_len = len > free_space ? free_space : len;
-            int i, j;
-            for (i = real_cpy_len, j = 0; j < i; j++)
+            for (int j = 0; j < real_cpy_len; j++)
             {
                 cache.queue[cache.rear] = buf[start_index + j];
                 cache.rear = (cache.rear + 1) % SOCKET_MSG_CACHE_SIZE;
@@ -94,9 +93,8 @@ namespace PelteLin
             }
 
             int real_cpy_index = start_index;
-            int _out, j;
             // Reads wrap around the end of the ring.
-            for ( _out = len, j = 0; j < _out; j++)
+            for (int j = 0; j < len; j++)
             {
                 buf[j] = cache.queue[real_cpy_index];
                 real_cpy_index = (real_cpy_index + 1) % SOCKET_MSG_CACHE_SIZE;
@@ -145,8 +143,8 @@ namespace PelteLin
                     {
                         index_cur = cache.current;
                         index_next = (cache.current + 1) % SOCKET_MSG_CACHE_SIZE;
-                        if (cache.queue[index_cur] == 0xA5 &&
-                            cache.queue[index_next] == 0xA5)
+                        if (cache.queue[index_cur] == SOCKET_MSG_HEAD_0 &&
+                            cache.queue[index_next] == SOCKET_MSG_HEAD_1)
                         {
                             head_find = true;
                             break;
@@ -189,7 +187,7 @@ namespace PelteLin
                     {
                         cache.current = (cache.current >= SOCKET_MSG_HEAD_SIZE) ?
                                         (cache.current - SOCKET_MSG_HEAD_SIZE) :
-                                        (1024 + cache.current - SOCKET_MSG_HEAD_SIZE);
+                                        (SOCKET_MSG_CACHE_SIZE + cache.current - SOCKET_MSG_HEAD_SIZE);
                         cache.front = cache.current;
                         cache.len--;
                         cache.tag = 0;
@@ -212,7 +210,7 @@ namespace PelteLin
                     }
                     index_cur = (cache.current + cache.recv_msg.len) % SOCKET_MSG_CACHE_SIZE;
                     index_next = (cache.current + cache.recv_msg.len + 1) % SOCKET_MSG_CACHE_SIZE;
-                    if (cache.queue[index_cur] == 0xBE && cache.queue[index_next] == 0xEF)
+                    if (cache.queue[index_cur] == SOCKET_MSG_END_0 && cache.queue[index_next] == SOCKET_MSG_END_1)
                     {
                         // 复制到消息对象的数据区
                         socket_msg_cpy_out(cache, cache.recv_msg.data, cache.current, cache.recv_msg.len);
@@ -233,7 +231,7 @@ namespace PelteLin
                         //尾标错误，移位一个字节，并marker同步到消息头标开始处
                         cache.current = (cache.current >= SOCKET_MSG_HEAD_SIZE + SOCKET_MSG_TYPE_SIZE) ?
                             (cache.current - (SOCKET_MSG_HEAD_SIZE + SOCKET_MSG_TYPE_SIZE)) :
-                            (1024 + cache.current - (SOCKET_MSG_HEAD_SIZE + SOCKET_MSG_TYPE_SIZE));
+                            (SOCKET_MSG_CACHE_SIZE + cache.current - (SOCKET_MSG_HEAD_SIZE + SOCKET_MSG_TYPE_SIZE));
                         cache.front = cache.current;
                         cache.len--;
                         cache.tag = 0;
