@@ -845,7 +845,7 @@ namespace PelteLin
         public void OpenCarQ() {
             byte cmd = (byte)eFuncCmd.QUEUE;
             byte[] data = new Byte[1];
-            data[0] = (byte)1;
+            data[0] = 1;
             SendLedFunc(cmd, data);
         }
 
@@ -873,7 +873,6 @@ namespace PelteLin
                 return;
 
             List<Byte> data = new List<Byte>();
-            data.Clear();
             // Default is the system ANSI code page. The payload is "ip mask gateway", each field
             // separated by one 0x20 byte. Any empty field drops the whole command.
             Byte[] bytes = System.Text.ASCIIEncoding.Default.GetBytes(ip);            
@@ -888,7 +887,7 @@ namespace PelteLin
             Byte[] sendingData = new Byte[data.Count];
             for (int i = 0; i < data.Count; i++)
             {
-                sendingData[i] = (Byte)data[i];
+                sendingData[i] = data[i];
             }
             SendLedFunc((byte)eFuncCmd.SetIp, sendingData);
         }
@@ -954,7 +953,7 @@ namespace PelteLin
             byte[] data = new Byte[2];
             data[0] = line;
             // data[0] is the line number and is passed through without a range check.
-            data[1] = (byte)colour;
+            data[1] = colour;
             SendLedFunc(cmd, data);
         }
 
@@ -975,7 +974,7 @@ namespace PelteLin
             byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_INOUT;
-            data[1] = (byte)inOut;
+            data[1] = inOut;
             SendLedFunc(cmd, data);
         }
 
@@ -1035,7 +1034,7 @@ namespace PelteLin
             byte cmd = (byte)eFuncCmd.Settings;
             byte[] data = new Byte[2];
             data[0] = (byte)eLedCfg.LC_ID;
-            data[1] = (byte)interval;
+            data[1] = interval;
             SendLedFunc(cmd, data);
         }
 
@@ -1168,7 +1167,7 @@ namespace PelteLin
                 string strMoney = money == 0.0M ? "0  " : ((int)(money * 100)).ToString();//费用转化为分为度量              
                 // The catch covers the int cast overflowing for very large amounts. The voice
                 // command is then silently skipped.
-                byte[] data = System.Text.ASCIIEncoding.ASCII.GetBytes(strMoney.ToString().PadLeft(6, ' '));
+                byte[] data = System.Text.ASCIIEncoding.ASCII.GetBytes(strMoney.PadLeft(6, ' '));
                 SendLedVoice(eVoiceCmd.VC_FEE, data);
             } catch (Exception) {}
         }
@@ -1211,7 +1210,6 @@ namespace PelteLin
         public void VoiceRemain(int days) {
             //播报剩余天数
             List<Byte> data = new List<Byte>();
-            data.Clear();
 
             // Right-aligned in 3 characters, so 7 becomes "  7". Values over 999 or below -99
             // produce a longer field.
@@ -1229,7 +1227,6 @@ namespace PelteLin
         public void VoicePark(int hours, int mins) {
             //播报停车时长
             List<Byte> data = new List<Byte>();
-            data.Clear();
 
             // A fixed 6-byte field: hours right-aligned in 4 spaces, then minutes right-aligned in
             // 2. For example, 5 h 7 min gives "   5" followed by " 7". Zero or negative values
@@ -1275,10 +1272,7 @@ namespace PelteLin
                     break;
                 // VC_FORBID is sent to the board as VC_NOAUTH with a zero payload byte.
                 case eVoiceCmd.VC_FORBID:
-                    {
-                        eVoiceCmd cmd2 = eVoiceCmd.VC_NOAUTH;
-                        SendLedVoice(cmd2, new Byte[1]);
-                    }
+                    SendLedVoice(eVoiceCmd.VC_NOAUTH, new Byte[1]);
                     break;
                 case eVoiceCmd.VC_WELCOME:
                 case eVoiceCmd.VC_BYE:
@@ -1369,8 +1363,7 @@ namespace PelteLin
         /// <returns>巍视SDK句柄</returns>
         public int AddCamera_Vz_OffLine(string ip)
         {
-            int SID = VzClientSDK.VzLPRClient_Open(ip, 80, "admin", "admin");
-            return SID;
+            return VzClientSDK.VzLPRClient_Open(ip, 80, "admin", "admin");
         }
         /// <summary>
         /// 巍视相机离线断开函数
@@ -1379,8 +1372,7 @@ namespace PelteLin
         /// <returns>执行状态（数值暂时未用）</returns>
         public int DisConnCamera_Vz_OffLine(int handle)
         {
-            int SID = VzClientSDK.VzLPRClient_Close(handle);
-            return SID;            
+            return VzClientSDK.VzLPRClient_Close(handle);
         }
         /// <summary>
         /// 华夏视科相机离线动作函数
@@ -1479,7 +1471,6 @@ namespace PelteLin
         /// <returns>成功为true</returns>
         public bool DisConnCamera_OffLine(Cam cam)
         {
-            bool Success = true;
             switch (cam.Type)
             {
                 case eCamType.QY:
@@ -1494,7 +1485,7 @@ namespace PelteLin
                 default:
                     return false;
             }
-            return Success;
+            return true;
         }
 
         public bool ConnectCam(eCamType type, string ip) {

@@ -191,7 +191,7 @@ namespace PelteLin
             // Byte sum modulo 256, then bitwise complement. For example, "01 02" sums to 03 and
             // returns "FC".
             byte[] b = HextoByte(data);
-            byte ch = (byte)0x0;
+            byte ch = 0;
             foreach (byte by in b)
             {
                 ch = (byte)(ch + by);
@@ -208,7 +208,7 @@ namespace PelteLin
         public static byte Checksum(byte[] data)
         {
             // Same rule as CheckSum on raw bytes. An empty array gives 0xFF.
-            byte ch = (byte)0x0;
+            byte ch = 0;
             foreach (byte by in data)
             {
                 ch = (byte)(ch + by);
