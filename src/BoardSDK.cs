@@ -342,7 +342,7 @@ namespace PelteLin
             { }
         }
         #endregion
-        #region Reconnoret
+        #region Reconnect
 
         /// <summary>
         /// 首次连接函数，阻塞方式
